@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Points a sub-scene at the table object it uses.
+/// </summary>
+public class TableReference : MonoBehaviour
+{
+    public GameObject table;
+}
