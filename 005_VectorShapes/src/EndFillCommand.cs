@@ -23,6 +23,7 @@ namespace VectorShapes
                 Debug.LogWarning("Can't end fill before beginning one");
             }
             drawState.isFilling = false;
+            ShapeMeshDrawer.DrawFill(drawState, vertexHelper);
             drawState.fillPoints.Clear();
         }
     }

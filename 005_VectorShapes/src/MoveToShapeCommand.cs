@@ -15,6 +15,7 @@ namespace VectorShapes
 
             // Starts a new stroke run from this position. Fill points are not cleared, so a MoveTo
             // inside a fill adds to the same outline.
+            ShapeMeshDrawer.DrawStroke(drawState, vertexHelper);
             drawState.strokePoints.Clear();
             drawState.strokePoints.Add(position);
             if (drawState.isFilling)

@@ -30,6 +30,8 @@ namespace VectorShapes
             {
                 commands[i].Draw(drawState, vertexHelper);
             }
+            ShapeMeshDrawer.DrawStroke(drawState, vertexHelper);
+            vertexHelper.FillMesh(mesh);
         }
 
         /// <summary>

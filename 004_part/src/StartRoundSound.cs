@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class StartRoundSound : MonoBehaviour {
+
+    public SoundDefinition definition;
+
+    public void Play() {
+        definition.Play(gameObject);
+    }
+}

@@ -1,0 +1,7 @@
+namespace VectorShapes
+{
+    internal interface IShapeCommand
+    {
+        void Draw(ShapeDrawState drawState, VertexHelper vertexHelper);
+    }
+}

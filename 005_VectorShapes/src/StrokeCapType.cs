@@ -1,0 +1,8 @@
+namespace VectorShapes
+{
+    public enum StrokeCapType
+    {
+        Cut,
+        Fill
+    }
+}

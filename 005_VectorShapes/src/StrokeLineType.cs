@@ -1,0 +1,7 @@
+namespace VectorShapes
+{
+    public enum StrokeLineType
+    {
+        ScreenSpace
+    }
+}

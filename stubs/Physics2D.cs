@@ -1,0 +1,166 @@
+// A plain stand-in of the Unity engine's 2D physics (not Unity's code): dynamic bodies move by
+// velocity, forces and gravity in the fixed step; there are no collisions, and joints are plain
+// data that a driver may set. See the README.
+using System.Linq;
+
+namespace UnityEngine
+{
+    [System.Flags]
+    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4 }
+
+    public sealed class Rigidbody2D : Component
+    {
+        public Vector2 velocity;
+        public float angularVelocity;
+        public bool isKinematic;
+        public float gravityScale = 1;
+        public float mass = 1;
+        public float inertia = 1;
+        public RigidbodyConstraints2D constraints;
+        Vector2 force;
+        float torque;
+
+        public Vector2 position
+        {
+            get => transform.position;
+            set => transform.position = new Vector3(value.x, value.y, transform.position.z);
+        }
+
+        public float rotation
+        {
+            get => transform.eulerAngles.z;
+            set => transform.rotation = Quaternion.Euler(0, 0, value);
+        }
+
+        public void AddForce(Vector2 f) => force += f;
+
+        public void AddTorque(float t) => torque += t;
+
+        public void AddForceAtPosition(Vector2 f, Vector2 point)
+        {
+            force += f;
+            Vector2 arm = point - position;
+            torque += arm.x * f.y - arm.y * f.x;
+        }
+
+        internal void Step(float dt)
+        {
+            if (!isKinematic)
+            {
+                var constant = GetComponent<ConstantForce2D>();
+                if (constant != null && constant.isActiveAndEnabled) force += constant.force;
+                velocity += (force / mass + Physics2D.gravity * gravityScale) * dt;
+                angularVelocity += torque / inertia * Mathf.Rad2Deg * dt;
+            }
+            force = Vector2.zero;
+            torque = 0;
+            if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) velocity.x = 0;
+            if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) velocity.y = 0;
+            if ((constraints & RigidbodyConstraints2D.FreezeRotation) != 0) angularVelocity = 0;
+            position += velocity * dt;
+            if (angularVelocity != 0) rotation += angularVelocity * dt;
+        }
+    }
+
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger;
+        public Vector2 offset;
+
+        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+
+        internal virtual float Distance(Vector2 point) => float.PositiveInfinity;
+    }
+
+    public sealed class CircleCollider2D : Collider2D
+    {
+        public float radius = 0.5f;
+
+        /// <summary>Distance from the centre, in radii; inside is at most 1.</summary>
+        internal override float Distance(Vector2 point)
+        {
+            Vector2 centre = transform.TransformPoint(offset);
+            var scale = transform.lossyScale;
+            return Vector2.Distance(centre, point) / (radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Abs(scale.y)));
+        }
+    }
+
+    public struct RaycastHit2D
+    {
+        public Collider2D collider { get; internal set; }
+        public Vector2 point { get; internal set; }
+    }
+
+    public static class Physics2D
+    {
+        public static Vector2 gravity = new Vector2(0, -9.81f);
+
+        /// <summary>
+        /// A zero direction is a point test; otherwise the collider whose centre lies nearest the
+        /// ray ahead of its origin, within its radius.
+        /// </summary>
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
+        {
+            Collider2D best = null;
+            float bestDistance = float.PositiveInfinity;
+            foreach (var c in EngineLoop.components.OfType<Collider2D>().Where(c => c.isActiveAndEnabled))
+            {
+                Vector2 probe = origin;
+                if (direction != Vector2.zero)
+                {
+                    Vector2 centre = c.transform.TransformPoint(c.offset);
+                    probe = origin + direction.normalized * Mathf.Max(0, Vector2.Dot(centre - origin, direction.normalized));
+                }
+                float d = c.Distance(probe);
+                if (d <= 1 && d < bestDistance)
+                {
+                    best = c;
+                    bestDistance = d;
+                }
+            }
+            return new RaycastHit2D { collider = best, point = origin };
+        }
+
+        internal static void Simulate(float dt)
+        {
+            foreach (var rb in EngineLoop.components.OfType<Rigidbody2D>().ToArray())
+            {
+                if (!rb.isDestroyed && rb.gameObject.activeInHierarchy) rb.Step(dt);
+            }
+        }
+    }
+
+    public sealed class ConstantForce2D : Behaviour
+    {
+        public Vector2 force;
+    }
+
+    public class Joint2D : Behaviour
+    {
+        public Rigidbody2D connectedBody;
+    }
+
+    public struct JointTranslationLimits2D
+    {
+        public float min;
+        public float max;
+    }
+
+    public enum JointLimitState2D { Inactive, LowerLimit, UpperLimit, EqualLimits }
+
+    public sealed class SliderJoint2D : Joint2D
+    {
+        public bool useMotor;
+        public JointTranslationLimits2D limits;
+        public JointLimitState2D limitState { get; set; }
+        public float jointTranslation { get; set; }
+    }
+
+    public sealed class RelativeJoint2D : Joint2D
+    {
+        public Vector2 linearOffset;
+        public bool autoConfigureOffset = true;
+        public float correctionScale = 0.3f;
+        public float maxTorque;
+    }
+}
