@@ -32,15 +32,15 @@ namespace VectorShapes
                 return;
             }
 
-            // GetAngle and GetNormal need p1 distinct from p2, so p1 is replaced by a value built
-            // from the segment direction. The same applies to p4 and p3.
+            // GetAngle and GetNormal need p1 distinct from p2, so p1 is replaced by p3 mirrored
+            // through p2. The same applies to p4 and p3.
             if (p1.position == p2.position)
             {
-                p1.position = p2.position - p3.position;
+                p1.position = 2 * p2.position - p3.position;
             }
             if (p4.position == p3.position)
             {
-                p4.position = p3.position - p2.position;
+                p4.position = 2 * p3.position - p2.position;
             }
 
             GetCornerData(ref corner1, p1, p2, p3);
