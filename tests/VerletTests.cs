@@ -53,6 +53,7 @@ public class VerletTests {
         var a = Body(0, 0);
         a.isPositionFixed = true;
         var b = Body(0, -1);
+        b.isRotationFixed = true;
         var joint = a.gameObject.AddComponent<VerletDistanceJoint>();
         joint.connectedBody = b;
         joint.maxDistance = 1;
@@ -61,6 +62,27 @@ public class VerletTests {
         EngineLoop.Run(0.1f);
         Assert.Equal(3, a.position.x);
         Assert.InRange(Dist(a, b), 0.9f, 1.01f);
+    }
+
+    [Fact]
+    public void SettingPositionTeleportsWithoutVelocity() {
+        var b = Body(0, 0);
+        root.SetActive(true);
+        EngineLoop.Run(0.1f);
+        b.position += Vector2.up * 2;
+        EngineLoop.Run(0.1f);
+        Assert.Equal(2, b.transform.position.y, 5);
+    }
+
+    [Fact]
+    public void DisabledBodyLeavesTheWorld() {
+        var b = Body(0, 0, 1);
+        root.SetActive(true);
+        EngineLoop.Run(0.1f);
+        b.enabled = false;
+        float y = b.transform.position.y;
+        EngineLoop.Run(0.1f);
+        Assert.Equal(y, b.transform.position.y);
     }
 
     [Fact]

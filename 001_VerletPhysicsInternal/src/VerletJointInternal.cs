@@ -26,7 +26,7 @@ namespace VerletPhysics.Internal
         /// the relaxation passes.
         /// </summary>
         float offsetScale = 0.8f;
-        float minDistSqr = Mathf.Epsilon * Mathf.Epsilon;
+        float minDistSqr = 1e-6f;
         protected Fixed2 jointForce;
 
         int transformHashIdAnchor = -1;
