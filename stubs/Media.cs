@@ -174,8 +174,8 @@ namespace UnityEngine
         {
             get
             {
-                double now = AudioSettings.dspTime;
-                if (clip == null || double.IsNaN(scheduledStartTime) || now < scheduledStartTime || now >= scheduledEndTime || !isActiveAndEnabled) return false;
+                // A source scheduled to start later already counts as playing.
+                if (clip == null || double.IsNaN(scheduledStartTime) || AudioSettings.dspTime >= scheduledEndTime || !isActiveAndEnabled) return false;
                 return loop || played < clip.length;
             }
         }
@@ -184,7 +184,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!isPlaying) return 0;
+                if (!isPlaying || played < 0) return 0;
                 long s = (long)(played * clip.frequency);
                 return (int)(loop ? s % clip.samples : s);
             }
