@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+[RequireComponent(typeof(SpriteRenderer))]
 public class SpriteAnimation : MonoBehaviour {
 
     SpriteRenderer _spriteRenderer;
