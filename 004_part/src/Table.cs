@@ -10,7 +10,9 @@ public class Table : MonoBehaviour {
 
     float _alpha = 1;
     public float alpha {
-        get { return _alpha; }
+        get {
+            return _alpha;
+        }
         set {
             _alpha = value;
             // Inactive sprites are faded too, so objects switched on later show at the table's alpha.
