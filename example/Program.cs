@@ -109,8 +109,7 @@ static class Program {
             g.AddComponent<SpriteRenderer>();
         }
 
-        // A rope of six segments hanging from (0, 4), the handle on its end: TransformSlider adds the gap
-        // between the two to the cord's length.
+        // A rope of six segments hanging from (0, 4), the handle hanging from its end.
         const float segment = 0.4f;
         var cord = Add("Cord", scene.transform).AddComponent<Cord>();
         VerletBody previous = null;
@@ -126,12 +125,12 @@ static class Program {
         }
         var handleObj = Add("Handle", scene.transform);
         var handleBody = handleObj.AddComponent<VerletBody>();
-        handleBody.position = previous.transform.position;
+        handleBody.position = previous.transform.position + Vector3.down * segment;
         handleBody.drag = 4;
         handleObj.AddComponent<VerletGrabbable>().boundsRect = new Rect(-10, -10, 20, 20);
         handleObj.AddComponent<CircleCollider2D>().radius = 0.3f;
         handleObj.AddComponent<SpriteRenderer>();
-        Join(handleObj, previous, 0);
+        Join(handleObj, previous, segment);
         sceneSwitch.handle = handleObj.AddComponent<CordHandle>();
         sceneSwitch.handle.cord = cord;
         var slider = cord.cordStart.gameObject.AddComponent<TransformSlider>();

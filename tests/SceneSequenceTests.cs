@@ -19,8 +19,7 @@ public class SceneSequenceTests {
         return go;
     }
 
-    // Camera, input, and a switch whose cord hangs from y = 2. The handle (i = 4) sits on the cord's end:
-    // TransformSlider adds the gap between them to the cord's length.
+    // Camera, input, and a switch whose cord hangs from y = 2, the handle (i = 4) hanging from its end.
     static (Schalter, CordHandle) BuildSwitch(Transform root, Transform scene) {
         var cam = Add("cam", root);
         cam.transform.position = new Vector3(0, 0, -10);
@@ -30,12 +29,12 @@ public class SceneSequenceTests {
         VerletBody previous = null;
         for (int i = 0; i <= 4; i++) {
             var body = Add("segment", i < 4 ? cord.transform : scene).AddComponent<VerletBody>();
-            body.position = new Vector2(0, 2 - Mathf.Min(i, 3) * 0.4f);
+            body.position = new Vector2(0, 2 - i * 0.4f);
             body.isPositionFixed = i == 0;
             if (previous) {
                 var joint = body.gameObject.AddComponent<VerletDistanceJoint>();
                 joint.connectedBody = previous;
-                joint.maxDistance = i < 4 ? 0.4f : 0;
+                joint.maxDistance = 0.4f;
             }
             previous = body;
         }
@@ -55,13 +54,13 @@ public class SceneSequenceTests {
         return (schalter, handle);
     }
 
-    // Presses on the handle and drags it 1.2 units down over 0.4 s, still held.
-    static void PullDown(CordHandle handle) {
+    // Presses on the handle and drags it that far down (1.2 units) over 0.4 s, still held.
+    static void PullDown(CordHandle handle, float distance = 1.2f) {
         Vector3 v = Game.mainCamera.WorldToViewportPoint(handle.transform.position);
         Input.mousePosition = new Vector3(v.x * Screen.width, v.y * Screen.height, 0);
         Input.SetMouseButton(0, true);
         for (int i = 0; i < 24; i++) {
-            Input.mousePosition += Vector3.down * (1.2f / 24 * Screen.height / 10);
+            Input.mousePosition += Vector3.down * (distance / 24 * Screen.height / 10);
             EngineLoop.Frame();
         }
     }
@@ -98,6 +97,11 @@ public class SceneSequenceTests {
         var (schalter, handle) = BuildSwitch(root.transform, root.transform);
         root.SetActive(true);
         EngineLoop.Run(0.5f);
+        // A press alone pulls nothing: the slider keeps the handle's gap below the cord's end.
+        PullDown(handle, 0);
+        Assert.True(schalter.cord.cordStart.GetComponent<TransformSlider>().GetNormalizedSliderPos() > 0.9f);
+        Input.SetMouseButton(0, false);
+        EngineLoop.Run(0.5f);
         Assert.Equal(0, schalter.switchCount);
 
         PullDown(handle);
@@ -106,7 +110,7 @@ public class SceneSequenceTests {
         Assert.Equal(1, schalter.switchCount);
 
         Input.SetMouseButton(0, false);
-        EngineLoop.Run(1);
+        EngineLoop.Run(1.5f);
         Assert.Equal(1, schalter.switchCount);
         PullDown(handle);
         Assert.Equal(2, schalter.switchCount);

@@ -17,7 +17,9 @@ namespace VerletPhysics
             {
                 if (_internalObj == null)
                 {
+                    // Others may read the position before this body joins the world.
                     _internalObj = new VerletBodyInternal();
+                    _internalObj.SetPosition(transform.position);
                 }
                 return _internalObj;
             }

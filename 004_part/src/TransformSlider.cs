@@ -36,7 +36,7 @@ public class TransformSlider : MonoBehaviour {
 
         Vector3 targetPos = transform.position;
 
-        float upper = grabbable.body.position.y + cord.totalLength + grabOffset + maxCordExtension;
+        float upper = grabbable.body.position.y + cord.totalLength - grabOffset + maxCordExtension;
 
         float targetSpeed = 0;
 
