@@ -12,13 +12,12 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize = 5;
-        public float nearClipPlane = 0.3f;
 
         public float aspect => Screen.width / (float)Screen.height;
 
         public Ray ScreenPointToRay(Vector3 position)
         {
-            var p = ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, nearClipPlane));
+            var p = ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, 0));
             return new Ray(p, transform.forward);
         }
 
@@ -89,15 +88,12 @@ namespace UnityEngine
 
         public struct MinMaxCurve
         {
-            public float constantMin;
             public float constantMax;
 
             public MinMaxCurve(float constant)
             {
-                constantMin = constantMax = constant;
+                constantMax = constant;
             }
-
-            public float constant => constantMax;
 
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
@@ -127,13 +123,12 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length => samples / (float)frequency;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 
@@ -231,22 +226,17 @@ namespace UnityEngine.Audio
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok }
-
     /// <summary>An analytics service: the stand-in reports each event on the console.</summary>
     public static class AnalyticsEvent
     {
-        public static AnalyticsResult LevelStart(int levelIndex)
+        public static void LevelStart(int levelIndex)
         {
             Console.WriteLine("AnalyticsEvent level_start " + levelIndex);
-            return AnalyticsResult.Ok;
         }
 
-        public static AnalyticsResult LevelComplete(int levelIndex, IDictionary<string, object> eventData = null)
+        public static void LevelComplete(int levelIndex, IDictionary<string, object> eventData)
         {
-            var data = eventData == null ? "" : " " + string.Join(", ", eventData.Select(p => p.Key + "=" + p.Value));
-            Console.WriteLine("AnalyticsEvent level_complete " + levelIndex + data);
-            return AnalyticsResult.Ok;
+            Console.WriteLine("AnalyticsEvent level_complete " + levelIndex + " " + string.Join(", ", eventData.Select(p => p.Key + "=" + p.Value)));
         }
     }
 }

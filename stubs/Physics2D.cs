@@ -6,7 +6,7 @@ using System.Linq;
 namespace UnityEngine
 {
     [System.Flags]
-    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4 }
+    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1 }
 
     public sealed class Rigidbody2D : Component
     {
@@ -55,8 +55,6 @@ namespace UnityEngine
             force = Vector2.zero;
             torque = 0;
             if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) velocity.x = 0;
-            if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) velocity.y = 0;
-            if ((constraints & RigidbodyConstraints2D.FreezeRotation) != 0) angularVelocity = 0;
             position += velocity * dt;
             if (angularVelocity != 0) rotation += angularVelocity * dt;
         }
@@ -88,7 +86,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
     }
 
     public static class Physics2D
@@ -118,7 +115,7 @@ namespace UnityEngine
                     bestDistance = d;
                 }
             }
-            return new RaycastHit2D { collider = best, point = origin };
+            return new RaycastHit2D { collider = best };
         }
 
         internal static void Simulate(float dt)
