@@ -48,6 +48,28 @@ public class VerletTests {
         Assert.InRange(Dist(a, b), 0.9f, 1.01f);
     }
 
+    // The spring and friction joints have no component: a world of internal bodies runs them.
+    [Fact]
+    public void SpringPullsAStretchedBodyInAndFrictionStopsASlidingOne() {
+        var world = new VerletPhysics.Internal.VerletPhysicsSystemInternal();
+        var ground = new VerletPhysics.Internal.VerletBodyInternal { isPositionFixed = true };
+        var bob = new VerletPhysics.Internal.VerletBodyInternal { gravityScale = 0 };
+        var puck = new VerletPhysics.Internal.VerletBodyInternal { gravityScale = 0 };
+        bob.SetPosition(new Vector2(2, 0));
+        world.AddObject(ground);
+        world.AddObject(bob);
+        world.AddObject(puck);
+        world.AddJoint(new VerletPhysics.Internal.VerletSpringJointInternal { thisBody = bob, connectedBody = ground, targetDistance = 1, enabled = true });
+        world.AddJoint(new VerletPhysics.Internal.VerletFrictionJointInternal { thisBody = puck, connectedBody = ground, enabled = true });
+        world.Step(0.02f);
+        puck.velocity = new Vector2(1, 0);
+        for (int i = 0; i < 25; i++) world.Step(0.02f);
+        Assert.True(bob.position.x < 1.9f && bob.velocity.x < 0);
+        // Friction 3 takes 1 unit/s off in a third of a second, after 1/6 unit.
+        Assert.Equal(0, puck.velocity.x, 3);
+        Assert.Equal(1f / 6, puck.position.x, 1);
+    }
+
     [Fact]
     public void FixedBodyFollowsItsTransform() {
         var a = Body(0, 0);
