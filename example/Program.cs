@@ -62,7 +62,9 @@ static class Program {
         if (!sceneSwitch.schalter.cord.cordStart.GetComponent<VerletBody>().isPositionFixed) {
             shown.Add("the cord falling");
         }
-        return shown.Count > 0 ? string.Join(", ", shown) : "nothing";
+        // Sounds last a second, so the pull's own sound is still playing here.
+        var sounds = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name).ToList();
+        return (shown.Count > 0 ? string.Join(", ", shown) : "nothing") + (sounds.Count > 0 ? "; plays " + string.Join(", ", sounds) : "");
     }
 
     static Vector3 ToScreen(Vector3 world) {
@@ -77,7 +79,7 @@ static class Program {
         return go;
     }
 
-    static SoundDefinition Sound(string name) => new SoundDefinition { clips = { AudioClip.Create(name, 22050, 1, 44100, false) } };
+    static SoundDefinition Sound(string name) => new SoundDefinition { clips = { AudioClip.Create(name, 44100, 1, 44100, false) } };
 
     static void BuildGameScene() {
         scene1Loads++;
