@@ -87,19 +87,32 @@ public class LibraryTests {
     }
 
     [Fact]
-    public void StraightSegmentWithoutNeighboursIsARectangle() {
+    public void StraightSegmentWithoutNeighboursIsARectangleAndARepeatedPointAddsNothing() {
         var mesh = Segment(1f, V(0, 1), V(0, 1), V(1, 1), V(1, 1));
         Verts(mesh, 0, 1.1f, 0, 0.9f, 1, 0.9f, 1, 1.1f);
         Assert.Equal(new[] { 0, 1, 2, 2, 3, 0 }, mesh.triangles);
+        Assert.Empty(Segment(1f, V(0, 1), V(1, 1), V(1, 1), V(2, 1)).vertices);
+        // The corner at (2,0) still joins its neighbours: mitered 0.05 out and in.
+        var painter = new ShapePainter();
+        painter.MoveTo(new Vector3(0, 0));
+        painter.LineTo(new Vector3(2, 0));
+        painter.LineTo(new Vector3(2, 0));
+        painter.LineTo(new Vector3(2, 2));
+        painter.RefreshMesh(mesh = new Mesh());
+        Verts(mesh, 0, 0.05f, 0, -0.05f, 2.05f, -0.05f, 1.95f, 0.05f, 1.95f, 0.05f, 2.05f, -0.05f, 2.05f, 2, 1.95f, 2);
     }
 
     [Fact]
-    public void RightTurnPastTheMiterLimitIsCutAndNotched() {
+    public void TurnsPastTheMiterLimitAreCutAndNotchedWithTheInnerPointWhereTheEdgesCross() {
         // At (0,0) the outer corner (0.1, 0.1) is cut 0.1 from the point: the cut ends at
         // 0.1 * (1 - cos 45) / sin 45 = 0.0414 along each outer edge; the inner corner is (-0.1, -0.1).
         var mesh = Segment(1f, V(-2, 0), V(-2, 0), V(0, 0), V(0, -2));
         Verts(mesh, -2, 0.1f, -2, -0.1f, -0.1f, -0.1f, 0.0414f, 0.1f, -0.1f, -0.1f, 0.0414f, 0.1f, 0.1f, 0.0414f);
         Assert.Equal(new[] { 0, 1, 2, 2, 3, 0, 4, 5, 6 }, mesh.triangles);
+        // A 20 degree left turn after a 4-long leg: the inner point is where the inner edges cross,
+        // 0.1 / tan 10 = 0.567 short of the corner.
+        mesh = Segment(4f, V(0, 0), V(0, 0), V(4, 0), V(4 - 4 * Mathf.Cos(20 * Mathf.Deg2Rad), 4 * Mathf.Sin(20 * Mathf.Deg2Rad)));
+        Near(new Vector3(3.4329f, 0.1f), mesh.vertices[3]);
     }
 
     [Fact]
@@ -112,16 +125,21 @@ public class LibraryTests {
         painter.LineTo(new Vector3(2, 2));
         painter.LineTo(new Vector3(0, 2));
         painter.EndFill();
+        painter.Stroke(Color.green, 0.4f);
+        painter.LineTo(new Vector3(0, 0));
         var mesh = new Mesh();
         painter.RefreshMesh(mesh);
         // Two fill triangles, then three stroke quads; the left turns at (2,0) and (2,2) are mitered
-        // (factor 1.41 < 4): the outer corners sit at 0.1 outside the square.
+        // (factor 1.41 < 4): the outer corners sit at 0.1 outside the square. The side restyled
+        // after them is 0.4 wide and green; they keep their own style.
         Verts(mesh, 0, 0, 2, 0, 2, 2, 0, 0, 2, 2, 0, 2,
             0, 0.1f, 0, -0.1f, 2.1f, -0.1f, 1.9f, 0.1f,
             1.9f, 0.1f, 2.1f, -0.1f, 2.1f, 2.1f, 1.9f, 1.9f,
-            1.9f, 1.9f, 2.1f, 2.1f, 0, 2.1f, 0, 1.9f);
+            1.9f, 1.9f, 2.1f, 2.1f, 0, 2.1f, 0, 1.9f,
+            0.2f, 2, -0.2f, 2, -0.2f, 0, 0.2f, 0);
         Assert.Equal(Color.red, mesh.colors[5]);
-        Assert.Equal(Color.blue, mesh.colors[6]);
-        Assert.Equal(24, mesh.triangles.Length);
+        Assert.Equal(Color.blue, mesh.colors[17]);
+        Assert.Equal(Color.green, mesh.colors[18]);
+        Assert.Equal(30, mesh.triangles.Length);
     }
 }

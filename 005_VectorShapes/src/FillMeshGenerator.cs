@@ -27,7 +27,7 @@ namespace VectorShapes
         public void DrawPoints(VertexHelper vertexHelper, VertexInfo p1, VertexInfo p2, VertexInfo p3, VertexInfo p4)
         {
             // If our point is the same as next, skip drawing, it's redundant
-            if ((p2.position - p3.position).sqrMagnitude < Mathf.Epsilon * Mathf.Epsilon)
+            if ((p2.position - p3.position).sqrMagnitude < 1e-6f)
             {
                 return;
             }
@@ -134,7 +134,7 @@ namespace VectorShapes
                 float sqrPrevDistance = Mathf.Sqrt((p1.position - p2.position).sqrMagnitude + p2.strokeWidth * p2.strokeWidth);
                 // When the inner offset would reach past a neighbour, the inner point is clamped
                 // onto the nearer of p1 or p3.
-                if (crossLineScale * crossLineScale > sqrThisDistance || crossLineScale * crossLineScale > sqrPrevDistance)
+                if (crossLineOffset.magnitude > sqrThisDistance || crossLineOffset.magnitude > sqrPrevDistance)
                 {
                     if (sqrPrevDistance < sqrThisDistance)
                     {

@@ -5,7 +5,8 @@ namespace VectorShapes
 {
     /// <summary>
     /// Turns the points gathered in a <see cref="ShapeDrawState"/> into vertices. Runs before the
-    /// commands that drop those points: MoveTo for the stroke, EndFill for the fill.
+    /// commands that drop or restyle those points: MoveTo and Stroke for the stroke, EndFill for the
+    /// fill.
     /// </summary>
     internal static class ShapeMeshDrawer
     {
@@ -22,7 +23,15 @@ namespace VectorShapes
         {
             FillMeshGenerator generator = new FillMeshGenerator();
             generator.miterLimit = miterLimit;
-            List<Vector3> points = drawState.strokePoints;
+            // A repeated point is stroked once, so the corner it stands on still joins its neighbours.
+            List<Vector3> points = new List<Vector3>();
+            foreach (Vector3 point in drawState.strokePoints)
+            {
+                if (points.Count == 0 || point != points[points.Count - 1])
+                {
+                    points.Add(point);
+                }
+            }
             float posOnLine = 0;
             for (int i = 0; i + 1 < points.Count; i++)
             {
