@@ -206,7 +206,7 @@ namespace UnityEngine.Audio
             var s = snapshots.FirstOrDefault(x => x.name == name);
             if (s == null)
             {
-                s = new AudioMixerSnapshot { name = name, audioMixer = this };
+                s = new AudioMixerSnapshot { name = name };
                 snapshots.Add(s);
             }
             return s;
@@ -218,10 +218,7 @@ namespace UnityEngine.Audio
         }
     }
 
-    public sealed class AudioMixerSnapshot : Object
-    {
-        public AudioMixer audioMixer { get; internal set; }
-    }
+    public sealed class AudioMixerSnapshot : Object { }
 }
 
 namespace UnityEngine.Analytics

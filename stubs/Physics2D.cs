@@ -32,8 +32,6 @@ namespace UnityEngine
             set => transform.rotation = Quaternion.Euler(0, 0, value);
         }
 
-        public void AddForce(Vector2 f) => force += f;
-
         public void AddTorque(float t) => torque += t;
 
         public void AddForceAtPosition(Vector2 f, Vector2 point)
