@@ -1,6 +1,7 @@
 // A plain stand-in of the Unity engine's 2D physics (not Unity's code): dynamic bodies move by
-// velocity, forces and gravity in the fixed step; there are no collisions, and joints are plain
-// data that a driver may set. See the README.
+// velocity, forces and gravity in the fixed step; there are no collisions. A slider joint holds its
+// body on its axis within its limits and its motor drives it; a relative joint pulls its connected
+// body after its own. Joints move dynamic bodies only. See the README.
 using System.Linq;
 
 namespace UnityEngine
@@ -118,10 +119,13 @@ namespace UnityEngine
 
         internal static void Simulate(float dt)
         {
+            var joints = EngineLoop.components.OfType<Joint2D>().Where(j => j.isActiveAndEnabled).ToArray();
+            foreach (var joint in joints) joint.Drive(dt);
             foreach (var rb in EngineLoop.components.OfType<Rigidbody2D>().ToArray())
             {
                 if (!rb.isDestroyed && rb.gameObject.activeInHierarchy) rb.Step(dt);
             }
+            foreach (var joint in joints) joint.Hold();
         }
     }
 
@@ -133,6 +137,12 @@ namespace UnityEngine
     public class Joint2D : Behaviour
     {
         public Rigidbody2D connectedBody;
+
+        /// <summary>Sets velocities before the bodies move.</summary>
+        internal virtual void Drive(float dt) { }
+
+        /// <summary>Corrects the bodies after they moved.</summary>
+        internal virtual void Hold() { }
     }
 
     public struct JointTranslationLimits2D
@@ -145,17 +155,59 @@ namespace UnityEngine
 
     public sealed class SliderJoint2D : Joint2D
     {
+        /// <summary>The axis, in degrees from the world's x axis.</summary>
+        public float angle;
+        /// <summary>The point in the world that the translation is measured from.</summary>
+        public Vector2 anchor;
+        public float motorSpeed;
         public bool useMotor;
         public JointTranslationLimits2D limits;
-        public JointLimitState2D limitState { get; set; }
-        public float jointTranslation { get; set; }
+        public JointLimitState2D limitState { get; private set; }
+        public float jointTranslation { get; private set; }
+
+        /// <summary>The connected body slides; without one, the joint's own.</summary>
+        Rigidbody2D body => connectedBody ? connectedBody : GetComponent<Rigidbody2D>();
+
+        Vector2 axis => new Vector2(Mathf.Cos(angle * Mathf.Deg2Rad), Mathf.Sin(angle * Mathf.Deg2Rad));
+
+        internal override void Drive(float dt)
+        {
+            var rb = body;
+            if (useMotor && rb && !rb.isKinematic) rb.velocity += axis * (motorSpeed - Vector2.Dot(rb.velocity, axis));
+        }
+
+        internal override void Hold()
+        {
+            var rb = body;
+            if (!rb) return;
+            jointTranslation = Vector2.Dot(rb.position - anchor, axis);
+            limitState = jointTranslation <= limits.min ? JointLimitState2D.LowerLimit
+                : jointTranslation >= limits.max ? JointLimitState2D.UpperLimit : JointLimitState2D.Inactive;
+            if (rb.isKinematic) return;
+            jointTranslation = Mathf.Clamp(jointTranslation, limits.min, limits.max);
+            float speed = Vector2.Dot(rb.velocity, axis);
+            if (limitState == JointLimitState2D.LowerLimit && speed < 0 || limitState == JointLimitState2D.UpperLimit && speed > 0) speed = 0;
+            rb.position = anchor + axis * jointTranslation;
+            rb.velocity = axis * speed;
+        }
     }
 
     public sealed class RelativeJoint2D : Joint2D
     {
+        /// <summary>Where the connected body is kept, from this joint's body.</summary>
         public Vector2 linearOffset;
         public bool autoConfigureOffset = true;
         public float correctionScale = 0.3f;
         public float maxTorque;
+
+        /// <summary>Each step closes correctionScale of the gap; no torque is applied.</summary>
+        internal override void Drive(float dt)
+        {
+            var own = GetComponent<Rigidbody2D>();
+            if (own && connectedBody && !connectedBody.isKinematic)
+            {
+                connectedBody.velocity = (own.position + linearOffset - connectedBody.position) * correctionScale / dt;
+            }
+        }
     }
 }

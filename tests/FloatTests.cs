@@ -74,8 +74,12 @@ public class FloatTests {
         scene.handleSlider = scene.granat.slider;
         handleBody.gameObject.AddComponent<VerletGrabbable>();
         scene.handle = handleBody.gameObject.AddComponent<CordHandle>();
+        // The platform rests at the top of its joint, 1 unit above its lower limit.
         scene.slider = Add<SliderJoint2D>(scene.transform);
-        scene.slider.connectedBody = Add<Rigidbody2D>(scene.transform);
+        scene.slider.angle = 90;
+        scene.slider.limits.min = -1;
+        scene.slider.motorSpeed = -1;
+        (scene.slider.connectedBody = Add<Rigidbody2D>(scene.transform)).isKinematic = true;
         scene.spritesToDisable = new();
         scene.platformLoopSound = Sound("platform");
         scene.gameObject.AddComponent<StartRoundSound>().definition = scene.platformStartSound = Sound("round");
@@ -85,9 +89,8 @@ public class FloatTests {
         handleBody.transform.position = Vector3.zero;
         Assert.True(EngineLoop.RunUntil(() => scene.slider.useMotor, 5));
         var loop = Sources("platform").Single();
-        scene.slider.limitState = JointLimitState2D.LowerLimit;
-        EngineLoop.Frame();
-        Assert.True(loop == null);
+        Assert.True(EngineLoop.RunUntil(() => loop == null, 2));
+        Assert.Equal((JointLimitState2D.LowerLimit, -1f), (scene.slider.limitState, scene.slider.connectedBody.position.y));
         Assert.True(EngineLoop.RunUntil(() => next.activeSelf, 5));
     }
 

@@ -123,7 +123,7 @@ public class InputTests {
     [Theory]
     [InlineData(false, 6f)]
     [InlineData(true, 0f)]
-    public void AGrabbableReleasedMidDragLeavesWithTheDragVelocityUnlessKinematic(bool kinematic, float expected) {
+    public void AGrabbableFollowsThePointerAndLeavesWithTheDragVelocityUnlessKinematic(bool kinematic, float expected) {
         Setup();
         var ball = new GameObject("grabbable");
         ball.transform.position = new Vector3(-2, 0, 0);
@@ -131,10 +131,12 @@ public class InputTests {
         var grabbable = ball.AddComponent<Grabbable>();
         grabbable.rb2d.gravityScale = 0;
         grabbable.rb2d.isKinematic = kinematic;
-        for (int i = 0; i < 4; i++) {
+        for (int i = 0; i < 8; i++) {
             Mouse(-2 + 0.1f * i, 0, true);
         }
-        Mouse(-1.7f, 0, false);
+        // Held, it trails the pointer by the joint's lag; a kinematic one is never grabbed.
+        Assert.Equal(kinematic ? -2 : -1.3f, ball.transform.position.x, 0.2);
+        Mouse(-1.3f, 0, false);
         Assert.Equal(expected, grabbable.rb2d.velocity.x, 0.01);
         Assert.Equal(0, grabbable.rb2d.velocity.y, 0.01);
     }

@@ -69,7 +69,11 @@ public class RocketTests {
         sc.fine = Add<CanvasGroup>(t);
         sc.tableObjects = Child(t);
         sc.spaceObjects = Child(t);
+        // The platform stands at the top of its joint, which runs 1 unit up from (0, -1).
         sc.slider = Add<SliderJoint2D>(t);
+        sc.slider.angle = 90;
+        sc.slider.anchor = new(0, -1);
+        sc.slider.limits.max = sc.slider.motorSpeed = 1;
         sc.platform = sc.slider.gameObject.AddComponent<Rigidbody2D>();
         sc.spritesToDisable = new();
         sc.handles = new();
@@ -77,10 +81,15 @@ public class RocketTests {
         // Light, and held by the platform until launch: the stand-in has no contacts.
         var body = sc.rocket.GetComponent<Rigidbody2D>();
         body.gravityScale = 0.1f;
-        sc.platform.isKinematic = body.isKinematic = true;
+        body.isKinematic = true;
         root.gameObject.SetActive(true);
         Until(() => sc.slider.useMotor, 3);
-        sc.slider.limitState = JointLimitState2D.UpperLimit;
+        // The mixer moves from the Start to the End snapshot as the platform rises.
+        var weights = s.mixerGroup.audioMixer.weights;
+        Until(() => sc.slider.jointTranslation > 0.5f, 1);
+        Assert.Equal((1 - sc.slider.jointTranslation, sc.slider.jointTranslation), (weights["Start"], weights["End"]));
+        Until(() => sc.slider.limitState == JointLimitState2D.UpperLimit, 1);
+        Assert.Equal(0, sc.platform.position.y, 4);
         EngineLoop.Run(4.1f);
         return sc;
     }
