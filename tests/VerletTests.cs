@@ -61,13 +61,43 @@ public class VerletTests {
         world.AddObject(puck);
         world.AddJoint(new VerletPhysics.Internal.VerletSpringJointInternal { thisBody = bob, connectedBody = ground, targetDistance = 1, enabled = true });
         world.AddJoint(new VerletPhysics.Internal.VerletFrictionJointInternal { thisBody = puck, connectedBody = ground, enabled = true });
+        // An undamped twin, and a body sitting on its anchor, where the spring has no direction.
+        var loose = new VerletPhysics.Internal.VerletBodyInternal { gravityScale = 0 };
+        var still = new VerletPhysics.Internal.VerletBodyInternal { gravityScale = 0 };
+        loose.SetPosition(new Vector2(2, 0));
+        world.AddObject(loose);
+        world.AddObject(still);
+        world.AddJoint(new VerletPhysics.Internal.VerletSpringJointInternal { thisBody = loose, connectedBody = ground, targetDistance = 1, springDamper = 0, enabled = true });
+        world.AddJoint(new VerletPhysics.Internal.VerletSpringJointInternal { thisBody = still, connectedBody = ground, targetDistance = 1, enabled = true });
         world.Step(0.02f);
         puck.velocity = new Vector2(1, 0);
-        for (int i = 0; i < 25; i++) world.Step(0.02f);
+        bob.velocity = loose.velocity = new Vector2(2, 0);
+        // While they stretch, the damper adds to the pull.
+        for (int i = 0; i < 5; i++) world.Step(0.02f);
+        Assert.True(bob.position.x < loose.position.x, bob.position.x + " " + loose.position.x);
+        for (int i = 0; i < 20; i++) world.Step(0.02f);
         Assert.True(bob.position.x < 1.9f && bob.velocity.x < 0);
+        Assert.Equal(Vector2.zero, still.position);
         // Friction 3 takes 1 unit/s off in a third of a second, after 1/6 unit.
         Assert.Equal(0, puck.velocity.x, 3);
         Assert.Equal(1f / 6, puck.position.x, 1);
+    }
+
+    // One pass takes an anchor 0.8 of the way to its target, far from the centre of mass, near it,
+    // or on a body that cannot turn, and a pinned body that spins turns its points.
+    [Fact]
+    public void ACorrectionMovesTheAnchorByItsShareAndMovedBodiesReportFreshPoints() {
+        foreach (var (x, turns) in new[] { (0.5f, true), (0.01f, true), (0.5f, false) }) {
+            var body = new VerletPhysics.Internal.VerletBodyInternal { isRotationFixed = !turns };
+            var joint = new VerletPhysics.Internal.VerletDistanceJointInternal { thisBody = body, anchor = new Vector2(x, 0), connectedAnchor = new Vector2(x, 0.2f), maxDistance = 0 };
+            joint.CalculateRelaxationOffsets();
+            joint.ApplyOffsets();
+            Assert.True(Vector2.Distance(new Vector2(x, 0.16f), joint.worldAnchor) < 1e-4f, joint.worldAnchor.ToString());
+        }
+        var top = new VerletPhysics.Internal.VerletBodyInternal { isPositionFixed = true, angularDrag = 0, prevRotation = -90 };
+        top.TransformPoint(Vector2.right);
+        top.Integrate(1);
+        Assert.True(Vector2.Distance(Vector2.up, top.TransformPoint(Vector2.right)) < 1e-4f);
     }
 
     [Fact]

@@ -185,6 +185,7 @@ namespace VerletPhysics.Internal
                 float temp = rotation;
                 IntegrationUtils.Verlet.Integrate(ref temp, prevRotation, angularAccel, deltaTime, angularDrag);
                 rotation = temp;
+                SetTransformChanged();
             }
 
             // Drops any z picked up through the Vector3 integrator.

@@ -105,6 +105,7 @@ namespace VerletPhysics.Internal
             if (body.isRotationFixed)
             {
                 body.position += worldOffset;
+                body.SetTransformChanged();
                 return;
             }
 
@@ -114,11 +115,13 @@ namespace VerletPhysics.Internal
             if (sqrMag < minDistSqr)
             {
                 body.position += worldOffset;
+                body.SetTransformChanged();
                 return;
             }
 
             // blending ramps from 0 to 1 as the anchor's distance from the centre of mass goes
-            // from 0 to 0.1. At 0.05, half the translation and half the turn are applied.
+            // from 0 to 0.1. At 0.05, half the turn is applied; the translation then takes the
+            // anchor the rest of the way to targetPos.
             float blending = Mathf.InverseLerp(0f, 0.1f, Mathf.Sqrt(sqrMag));
             Fixed2 centerOfMass = body.GetWorldCenterOfMass();
             Fixed2 anchorPos = body.TransformPoint(anchor);
@@ -127,9 +130,11 @@ namespace VerletPhysics.Internal
             Fixed2 targetDir = targetPos - centerOfMass;
             float angleDiff = Mathf.DeltaAngle(Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg,
                                              Mathf.Atan2(targetDir.y, targetDir.x) * Mathf.Rad2Deg);
-            body.position += (targetPos - anchorPos) * blending;
             // rotation is in degrees, matching DeltaAngle.
             body.rotation += angleDiff * blending;
+            body.SetTransformChanged();
+            body.position += targetPos - body.TransformPoint(anchor);
+            body.SetTransformChanged();
         }
 
         /// <summary>

@@ -105,8 +105,8 @@ namespace VerletPhysics.Internal
                 {
                     jointsToUpdate[i].ApplyOffsets();
                 }
-                // ApplyOffsets moves bodies without flagging the change, so transforms are
-                // invalidated here before the next pass reads anchors.
+                // ApplyOffsets flags each body it moves; every body is flagged here as well before
+                // the next pass reads anchors.
                 for (int i = 0; i < rigidbodiesToUpdateCount; i++)
                 {
                     rigidbodiesToUpdate[i].SetTransformChanged();

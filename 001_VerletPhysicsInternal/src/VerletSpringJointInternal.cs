@@ -11,7 +11,7 @@ namespace VerletPhysics.Internal
         public float springDamper = 1;
         public float targetDistance;
 
-        float lastSpringExt;
+        float lastSpringExt = float.NaN;
 
         protected override Fixed2 GetJointForce(float deltaTime)
         {
@@ -21,13 +21,14 @@ namespace VerletPhysics.Internal
             float distance = dir.magnitude;
             // Positive when the joint is shorter than targetDistance, negative when stretched.
             float springExt = (targetDistance - distance) * springForce;
-            // lastSpringExt holds the previous distance, so damperF is the rate of length change
-            // times springDamper. It is never negative.
-            float damperF = Mathf.Abs(distance - lastSpringExt) / deltaTime * springDamper;
+            // lastSpringExt holds the previous distance, so damperF is the rate of shortening times
+            // springDamper: negative while the joint lengthens, which adds to the pull. The first
+            // step has no previous distance and no damping.
+            float damperF = float.IsNaN(lastSpringExt) ? 0 : (lastSpringExt - distance) / deltaTime * springDamper;
             lastSpringExt = distance;
             // Only a net pull is applied, drawing thisBody toward the connected anchor. Any
             // positive sum, including compression, gives zero.
-            return dir / distance * -Mathf.Min(0, springExt + damperF);
+            return dir.normalized * -Mathf.Min(0, springExt + damperF);
         }
     }
 }
