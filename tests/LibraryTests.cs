@@ -81,8 +81,9 @@ public class LibraryTests {
         Near(new Vector3(0.66f, 0), shape.GetOutTangent(1));
         // Last: a third of the way to the previous out-handle tip, (1.66 - 3) * 0.33.
         Near(new Vector3(-0.4422f, 0), shape.GetInTangent(2));
-        // First: (0 - (1 - 0.33)) * 0.33.
-        Near(new Vector3(-0.2211f, 0), shape.GetInTangent(0));
+        // First: toward the next in-handle tip, (1 - 0.33 - 0) * 0.33, and no in-handle.
+        Near(new Vector3(0.2211f, 0), shape.GetOutTangent(0));
+        Near(Vector3.zero, shape.GetInTangent(0));
         Assert.Throws<UnityException>(() => shape.GetPosition(3));
     }
 
@@ -99,6 +100,7 @@ public class LibraryTests {
         painter.LineTo(new Vector3(2, 0));
         painter.LineTo(new Vector3(2, 2));
         painter.RefreshMesh(mesh = new Mesh());
+        Assert.False(painter.hasChanged);
         Verts(mesh, 0, 0.05f, 0, -0.05f, 2.05f, -0.05f, 1.95f, 0.05f, 1.95f, 0.05f, 2.05f, -0.05f, 2.05f, 2, 1.95f, 2);
     }
 

@@ -416,8 +416,10 @@ namespace VectorShapes
 
                 if (pointTypes[0] == ShapePointType.Smooth)
                 {
-                    pointInTangents[0] = (pointPositions[0] - (pointPositions[1] + pointInTangents[1])) * 0.33f;
-                    pointOutTangents[0] = Vector3.zero;
+                    // Mirrors the last point: the out-handle aims a third of the way toward the next
+                    // point's in-handle tip, and there is no in-handle.
+                    pointOutTangents[0] = (pointPositions[1] + pointInTangents[1] - pointPositions[0]) * 0.33f;
+                    pointInTangents[0] = Vector3.zero;
                 }
             }
         }

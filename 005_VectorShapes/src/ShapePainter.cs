@@ -32,6 +32,7 @@ namespace VectorShapes
             }
             ShapeMeshDrawer.DrawStroke(drawState, vertexHelper);
             vertexHelper.FillMesh(mesh);
+            hasChanged = false;
         }
 
         /// <summary>
