@@ -142,6 +142,21 @@ public class InputTests {
     }
 
     [Fact]
+    public void TwoFingersOnOneGrabbableLeaveNoProxyOnceLifted() {
+        Setup();
+        var ball = new GameObject("grabbable");
+        ball.transform.position = new Vector3(-2, 0, 0);
+        ball.AddComponent<CircleCollider2D>();
+        ball.AddComponent<Grabbable>().rb2d.gravityScale = 0;
+        Input.SetTouches(new Touch { fingerId = 0, position = Px(-2, 0) }, new Touch { fingerId = 1, position = Px(-2, 0) });
+        EngineLoop.Run(0.05f);
+        Assert.Single(Object.FindObjectsOfType<RelativeJoint2D>());
+        Input.SetTouches();
+        EngineLoop.Run(0.05f);
+        Assert.Empty(Object.FindObjectsOfType<RelativeJoint2D>());
+    }
+
+    [Fact]
     public void AfterReleaseAllAHeldPressGrabsNothingUntilLifted() {
         var probe = Setup(true);
         Mouse(0, 0, true);

@@ -38,8 +38,8 @@ public class Grabbable : MonoBehaviour, ICustomPointerGrabEvent {
     /// </summary>
     public void OnStartGrab(InputHandle handle) {
         // Kinematic or disabled bodies are never grabbed, and OnUpdateGrab and OnEndGrab then do
-        // nothing.
-        if(rb2d.isKinematic || !enabled) { return; }
+        // nothing. Only one grab at a time; a second pointer's grab is ignored.
+        if(rb2d.isKinematic || !enabled || isGrabbed) { return; }
         grabObj = new GameObject();
         grabObjRigidbody = grabObj.AddComponent<Rigidbody2D>();
         grabObjRigidbody.isKinematic = true;

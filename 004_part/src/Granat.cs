@@ -158,6 +158,7 @@ public class Granat : MonoBehaviour {
         velocity *= Mathf.Exp(-Time.deltaTime * positionDrag);
 
         position += velocity * Time.deltaTime;
+        isGrounded = position.y <= groundedY;
 
         // Landing clamps to the ground and reflects the fall as upward velocity scaled by bounce.
         if (isGrounded) {
