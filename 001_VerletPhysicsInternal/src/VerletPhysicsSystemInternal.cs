@@ -105,12 +105,6 @@ namespace VerletPhysics.Internal
                 {
                     jointsToUpdate[i].ApplyOffsets();
                 }
-                // ApplyOffsets flags each body it moves; every body is flagged here as well before
-                // the next pass reads anchors.
-                for (int i = 0; i < rigidbodiesToUpdateCount; i++)
-                {
-                    rigidbodiesToUpdate[i].SetTransformChanged();
-                }
             }
         }
 
