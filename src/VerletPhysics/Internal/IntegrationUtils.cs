@@ -1,4 +1,4 @@
-using Fixed3 = UnityEngine.Vector3;
+using Vector3 = UnityEngine.Vector3;
 using Mathf = UnityEngine.Mathf;
 
 
@@ -12,7 +12,7 @@ namespace VerletPhysics.Internal
         /// </summary>
         public static class Verlet
         {
-            public static void Integrate(ref Fixed3 position, Fixed3 previous, Fixed3 acceleration, float deltaTime, float drag)
+            public static void Integrate(ref Vector3 position, Vector3 previous, Vector3 acceleration, float deltaTime, float drag)
             {
                 position += (position - previous) * Mathf.Exp(-deltaTime * drag) + acceleration * (deltaTime * deltaTime);
             }

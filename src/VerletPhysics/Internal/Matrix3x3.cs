@@ -1,4 +1,4 @@
-using Fixed2 = UnityEngine.Vector2;
+using Vector2 = UnityEngine.Vector2;
 
 
 namespace VerletPhysics.Internal
@@ -31,9 +31,9 @@ namespace VerletPhysics.Internal
         /// <summary>
         /// Maps the point (x, y, 1).
         /// </summary>
-        public static Fixed2 operator *(Matrix3x3 m, Fixed2 p)
+        public static Vector2 operator *(Matrix3x3 m, Vector2 p)
         {
-            return new Fixed2(m.m00 * p.x + m.m01 * p.y + m.m02, m.m10 * p.x + m.m11 * p.y + m.m12);
+            return new Vector2(m.m00 * p.x + m.m01 * p.y + m.m02, m.m10 * p.x + m.m11 * p.y + m.m12);
         }
     }
 }

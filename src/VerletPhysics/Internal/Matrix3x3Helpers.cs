@@ -1,5 +1,5 @@
-using Fixed2 = UnityEngine.Vector2;
-using Fixed3 = UnityEngine.Vector3;
+using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
 using Mathf = UnityEngine.Mathf;
 
 
@@ -11,7 +11,7 @@ namespace VerletPhysics.Internal
         /// Scales first, then rotates by rotation degrees about z, then translates, as a Transform
         /// does. scale.z is ignored.
         /// </summary>
-        public static Matrix3x3 CreateTRS(Fixed2 position, float rotation, Fixed3 scale)
+        public static Matrix3x3 CreateTRS(Vector2 position, float rotation, Vector3 scale)
         {
             float cos = Mathf.Cos(rotation * Mathf.Deg2Rad);
             float sin = Mathf.Sin(rotation * Mathf.Deg2Rad);

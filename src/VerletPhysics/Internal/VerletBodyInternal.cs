@@ -1,5 +1,5 @@
-using Fixed2 = UnityEngine.Vector2;
-using Fixed3 = UnityEngine.Vector3;
+using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
 using Mathf = UnityEngine.Mathf;
 
 
@@ -13,24 +13,24 @@ namespace VerletPhysics.Internal
     {
         public float gravityScale = 1;
         public float mass = 1;
-        public Fixed2 position = new Fixed2(0, 0);
+        public Vector2 position = new Vector2(0, 0);
         public float rotation;
-        public Fixed3 scale = Fixed3.one;
+        public Vector3 scale = Vector3.one;
         public bool isPositionFixed;
         public bool isRotationFixed;
         public float drag;
         public float angularDrag = 0.05f;
         public bool enabled = true;
         public float inertia = 1;
-        public Fixed2 localCenterOfMass;
+        public Vector2 localCenterOfMass;
         public bool debug;
 
         float lastDeltaTime;
-        public Fixed2 prevPosition;
+        public Vector2 prevPosition;
         public float prevRotation;
-        Fixed2 cumulativeForce;
+        Vector2 cumulativeForce;
         float cumulativeTorque;
-        public Fixed2 lastForce;
+        public Vector2 lastForce;
 
         bool transformChanged;
         Matrix3x3 cachedTransformDirectionMatrix;
@@ -72,7 +72,7 @@ namespace VerletPhysics.Internal
         /// </summary>
         void CalculateMatrices()
         {
-            cachedTransformDirectionMatrix = Matrix3x3Helpers.CreateTRS(Fixed2.zero, rotation, scale);
+            cachedTransformDirectionMatrix = Matrix3x3Helpers.CreateTRS(Vector2.zero, rotation, scale);
             cachedTransformPointMatrix = Matrix3x3Helpers.CreateTRS(position, rotation, scale);
             cachedTransformDirectionMatrixInverse = cachedTransformDirectionMatrix.Invert();
             cachedTransformPointMatrixInverse = cachedTransformPointMatrix.Invert();
@@ -96,13 +96,13 @@ namespace VerletPhysics.Internal
                 prevRotation = rotation - value * lastDeltaTime / Mathf.Exp(-lastDeltaTime * angularDrag);
             }
         }
-        public Fixed2 velocity
+        public Vector2 velocity
         {
             get
             {
                 if (lastDeltaTime == 0)
                 {
-                    return Fixed2.zero;
+                    return Vector2.zero;
                 }
                 // With drag 0, a move of 0.1 over 0.02 gives a speed of 5. The setter inverts this
                 // for the same lastDeltaTime.
@@ -119,7 +119,7 @@ namespace VerletPhysics.Internal
             cumulativeTorque += addTorque;
         }
 
-        public void AddForceAtPoint(Fixed2 addForce, Fixed2 atPoint)
+        public void AddForceAtPoint(Vector2 addForce, Vector2 atPoint)
         {
             cumulativeForce += addForce;
             // Torque is the 2D cross product of the lever arm from the world centre of mass with
@@ -127,21 +127,21 @@ namespace VerletPhysics.Internal
             cumulativeTorque += Cross2(atPoint - GetWorldCenterOfMass(), addForce);
         }
 
-        public void AddForce(Fixed2 addForce)
+        public void AddForce(Vector2 addForce)
         {
             cumulativeForce += addForce;
         }
 
         public void ResetForce()
         {
-            cumulativeForce = Fixed2.zero;
+            cumulativeForce = Vector2.zero;
             cumulativeTorque = 0;
         }
 
         /// <summary>
         /// Also resets prevPosition, so a teleport implies no velocity.
         /// </summary>
-        public void SetPosition(Fixed2 pos)
+        public void SetPosition(Vector2 pos)
         {
             position = pos;
             prevPosition = pos;
@@ -157,7 +157,7 @@ namespace VerletPhysics.Internal
             SetTransformChanged();
         }
 
-        public Fixed2 GetWorldCenterOfMass()
+        public Vector2 GetWorldCenterOfMass()
         {
             return TransformPoint(localCenterOfMass);
         }
@@ -166,15 +166,15 @@ namespace VerletPhysics.Internal
         {
             // Captured before integrating so that afterwards prevPosition is this step's starting
             // point.
-            Fixed3 startPos = position;
+            Vector3 startPos = position;
             float startRot = rotation;
             // mass and inertia must be nonzero.
-            Fixed2 accel = cumulativeForce / mass;
+            Vector2 accel = cumulativeForce / mass;
             float angularAccel = cumulativeTorque / inertia;
 
             if (!isPositionFixed)
             {
-                Fixed3 temp = position;
+                Vector3 temp = position;
                 IntegrationUtils.Verlet.Integrate(ref temp, prevPosition, accel, deltaTime, drag);
                 position = temp;
                 SetTransformChanged();
@@ -189,7 +189,7 @@ namespace VerletPhysics.Internal
             }
 
             // Drops any z picked up through the Vector3 integrator.
-            position = new Fixed3(position.x, position.y, 0);
+            position = new Vector3(position.x, position.y, 0);
             // Keeps the summed force readable after ResetForce clears it.
             lastForce = cumulativeForce;
             prevPosition = startPos;
@@ -197,31 +197,31 @@ namespace VerletPhysics.Internal
             lastDeltaTime = deltaTime;
         }
 
-        public Fixed2 TransformDirection(Fixed2 v)
+        public Vector2 TransformDirection(Vector2 v)
         {
             if (transformChanged) CalculateMatrices();
             return cachedTransformDirectionMatrix * v;
         }
 
-        public Fixed2 InverseTransformDirection(Fixed2 v)
+        public Vector2 InverseTransformDirection(Vector2 v)
         {
             if (transformChanged) CalculateMatrices();
             return cachedTransformDirectionMatrixInverse * v;
         }
 
-        public Fixed2 TransformPoint(Fixed2 v)
+        public Vector2 TransformPoint(Vector2 v)
         {
             if (transformChanged) CalculateMatrices();
             return cachedTransformPointMatrix * v;
         }
 
-        public Fixed2 InverseTransformPoint(Fixed2 v)
+        public Vector2 InverseTransformPoint(Vector2 v)
         {
             if (transformChanged) CalculateMatrices();
             return cachedTransformPointMatrixInverse * v;
         }
 
-        float Cross2(Fixed2 a, Fixed2 b)
+        float Cross2(Vector2 a, Vector2 b)
         {
             return a.x * b.y - a.y * b.x;
         }

@@ -1,4 +1,4 @@
-using Fixed2 = UnityEngine.Vector2;
+using Vector2 = UnityEngine.Vector2;
 using Mathf = UnityEngine.Mathf;
 
 
@@ -12,9 +12,9 @@ namespace VerletPhysics.Internal
     {
         public float maxDistance = 0.2f;
         public float minDistance;
-        Fixed2 relaxOffset;
+        Vector2 relaxOffset;
 
-        static Fixed2 dist;
+        static Vector2 dist;
         static float mag;
 
         public override void CalculateRelaxationOffsets()
@@ -32,7 +32,7 @@ namespace VerletPhysics.Internal
             }
             else
             {
-                relaxOffset = Fixed2.zero;
+                relaxOffset = Vector2.zero;
             }
 
             AddOffsetsEqually(relaxOffset);

@@ -1,4 +1,4 @@
-using Fixed2 = UnityEngine.Vector2;
+using Vector2 = UnityEngine.Vector2;
 
 
 namespace VerletPhysics.Internal
@@ -7,14 +7,14 @@ namespace VerletPhysics.Internal
     {
         public float friction = 3;
 
-        protected override Fixed2 GetJointForce(float deltaTime)
+        protected override Vector2 GetJointForce(float deltaTime)
         {
-            Fixed2 thisVelocity = thisBody != null ? thisBody.velocity : Fixed2.zero;
-            Fixed2 targetVelocity = connectedBody != null ? connectedBody.velocity : Fixed2.zero;
-            Fixed2 diff = targetVelocity - thisVelocity;
+            Vector2 thisVelocity = thisBody != null ? thisBody.velocity : Vector2.zero;
+            Vector2 targetVelocity = connectedBody != null ? connectedBody.velocity : Vector2.zero;
+            Vector2 diff = targetVelocity - thisVelocity;
             // Pushes toward the connected body's velocity with magnitude friction, capped at
             // diff.magnitude / deltaTime. When the velocities are equal the result is zero.
-            return Fixed2.ClampMagnitude(diff.normalized * friction, diff.magnitude / deltaTime);
+            return Vector2.ClampMagnitude(diff.normalized * friction, diff.magnitude / deltaTime);
         }
     }
 }

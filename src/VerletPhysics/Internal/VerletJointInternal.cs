@@ -1,5 +1,5 @@
-using Fixed2 = UnityEngine.Vector2;
-using Fixed3 = UnityEngine.Vector3;
+using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
 using Mathf = UnityEngine.Mathf;
 
 
@@ -13,13 +13,13 @@ namespace VerletPhysics.Internal
     {
         public VerletBodyInternal thisBody;
         public VerletBodyInternal connectedBody;
-        public Fixed2 anchor;
-        public Fixed2 connectedAnchor;
+        public Vector2 anchor;
+        public Vector2 connectedAnchor;
         public bool enabled;
         public bool debug;
 
-        Fixed2 thisRelaxOffset;
-        Fixed2 connectedRelaxOffset;
+        Vector2 thisRelaxOffset;
+        Vector2 connectedRelaxOffset;
 
         /// <summary>
         /// Only 80% of each staged correction is applied per pass, so the correction spreads over
@@ -27,15 +27,15 @@ namespace VerletPhysics.Internal
         /// </summary>
         float offsetScale = 0.8f;
         float minDistSqr = 1e-6f;
-        protected Fixed2 jointForce;
+        protected Vector2 jointForce;
 
         int transformHashIdAnchor = -1;
         VerletBody _thisBody;
         VerletBodyInternal worldAnchorBody;
-        Fixed2 _worldAnchor;
+        Vector2 _worldAnchor;
         int transformHashIdConnAnchor = -1;
         VerletBodyInternal worldConnectedAnchorBody;
-        Fixed2 _worldConnectedAnchor;
+        Vector2 _worldConnectedAnchor;
         
         public void CalculateJointForces(float deltaTime)
         {
@@ -46,7 +46,7 @@ namespace VerletPhysics.Internal
         {
         }
 
-        protected void AddOffsets(Fixed2 thisOffset, Fixed2 connectedOffset)
+        protected void AddOffsets(Vector2 thisOffset, Vector2 connectedOffset)
         {
             thisRelaxOffset = thisOffset;
             connectedRelaxOffset = connectedOffset;
@@ -56,7 +56,7 @@ namespace VerletPhysics.Internal
         /// The correction goes half to each body when both can move, and all to the movable one
         /// otherwise. When neither can move, the offsets staged earlier are left unchanged.
         /// </summary>
-        protected void AddOffsetsEqually(Fixed2 offset)
+        protected void AddOffsetsEqually(Vector2 offset)
         {
             bool thisCorrectionIsApplied = thisBody != null && !thisBody.isPositionFixed;
             bool connCorrectionIsApplied = connectedBody != null && !connectedBody.isPositionFixed;
@@ -69,17 +69,17 @@ namespace VerletPhysics.Internal
             }
             else if (thisCorrectionIsApplied)
             {
-                AddOffsets(offset, Fixed2.zero);
+                AddOffsets(offset, Vector2.zero);
             }
             else if (connCorrectionIsApplied)
             {
-                AddOffsets(Fixed2.zero, -offset);
+                AddOffsets(Vector2.zero, -offset);
             }
         }
 
-        protected virtual Fixed2 GetJointForce(float deltaTime)
+        protected virtual Vector2 GetJointForce(float deltaTime)
         {
-            return Fixed2.zero;
+            return Vector2.zero;
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace VerletPhysics.Internal
             }
         }
 
-        void ApplyOffset(VerletBodyInternal body, Fixed2 anchor, Fixed2 worldOffset)
+        void ApplyOffset(VerletBodyInternal body, Vector2 anchor, Vector2 worldOffset)
         {
             worldOffset *= offsetScale;
 
@@ -123,11 +123,11 @@ namespace VerletPhysics.Internal
             // from 0 to 0.1. At 0.05, half the turn is applied; the translation then takes the
             // anchor the rest of the way to targetPos.
             float blending = Mathf.InverseLerp(0f, 0.1f, Mathf.Sqrt(sqrMag));
-            Fixed2 centerOfMass = body.GetWorldCenterOfMass();
-            Fixed2 anchorPos = body.TransformPoint(anchor);
-            Fixed2 targetPos = anchorPos + worldOffset;
-            Fixed2 dir = anchorPos - centerOfMass;
-            Fixed2 targetDir = targetPos - centerOfMass;
+            Vector2 centerOfMass = body.GetWorldCenterOfMass();
+            Vector2 anchorPos = body.TransformPoint(anchor);
+            Vector2 targetPos = anchorPos + worldOffset;
+            Vector2 dir = anchorPos - centerOfMass;
+            Vector2 targetDir = targetPos - centerOfMass;
             float angleDiff = Mathf.DeltaAngle(Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg,
                                              Mathf.Atan2(targetDir.y, targetDir.x) * Mathf.Rad2Deg);
             // rotation is in degrees, matching DeltaAngle.
@@ -168,7 +168,7 @@ namespace VerletPhysics.Internal
         /// With no body, anchor is already in world space. A zero anchor returns position directly
         /// and skips the transform.
         /// </summary>
-        public Fixed2 worldAnchor
+        public Vector2 worldAnchor
         {
             get
             {
@@ -203,7 +203,7 @@ namespace VerletPhysics.Internal
             transformHashIdAnchor = -1;
         }
 
-        public Fixed2 worldConnectedAnchor
+        public Vector2 worldConnectedAnchor
         {
             get
             {

@@ -1,6 +1,6 @@
 using System;
-using Fixed2 = UnityEngine.Vector2;
-using Fixed3 = UnityEngine.Vector3;
+using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
 using Mathf = UnityEngine.Mathf;
 
 
@@ -72,7 +72,7 @@ namespace VerletPhysics.Internal
                 {
                     // Force is mass times 9.81, so acceleration does not depend on mass. Mass 2
                     // with scale 0.5 gives 9.81 downward.
-                    rigidbodiesToUpdate[i].AddForce(Fixed3.down * 9.81f * rigidbodiesToUpdate[i].mass / metersPerUnit * rigidbodiesToUpdate[i].gravityScale);
+                    rigidbodiesToUpdate[i].AddForce(Vector3.down * 9.81f * rigidbodiesToUpdate[i].mass / metersPerUnit * rigidbodiesToUpdate[i].gravityScale);
                 }
             }
 

@@ -1,5 +1,5 @@
-using Fixed2 = UnityEngine.Vector2;
-using Fixed3 = UnityEngine.Vector3;
+using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
 using Mathf = UnityEngine.Mathf;
 
 
@@ -10,12 +10,12 @@ namespace VerletPhysics.Internal
     /// </summary>
     public class VerletPulleyJointInternal : VerletJointInternal
     {
-        public Fixed2 thisTargetPos;
-        public Fixed2 connectedTargetPos;
+        public Vector2 thisTargetPos;
+        public Vector2 connectedTargetPos;
         public float minDistance = 0.1f;
         public float maxDistance = 1f;
 
-        protected override Fixed2 GetJointForce(float deltaTime)
+        protected override Vector2 GetJointForce(float deltaTime)
         {
             return base.GetJointForce(deltaTime);
         }
@@ -30,11 +30,11 @@ namespace VerletPhysics.Internal
         /// </summary>
         public float GetNormalizedDistance()
         {
-            Fixed2 thisPoint = worldAnchor;
-            Fixed2 connectedPoint = worldConnectedAnchor;
+            Vector2 thisPoint = worldAnchor;
+            Vector2 connectedPoint = worldConnectedAnchor;
 
-            float distA = Fixed3.Distance(thisPoint, thisTargetPos);
-            float distB = Fixed3.Distance(connectedPoint, connectedTargetPos);
+            float distA = Vector3.Distance(thisPoint, thisTargetPos);
+            float distB = Vector3.Distance(connectedPoint, connectedTargetPos);
             float dist = distA + distB;
 
             return distA / dist;

@@ -1,5 +1,5 @@
-using Fixed2 = UnityEngine.Vector2;
-using Fixed3 = UnityEngine.Vector3;
+using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
 using Mathf = UnityEngine.Mathf;
 
 
@@ -31,7 +31,7 @@ namespace VerletPhysics.Internal
 
         float sliderPos;
 
-        protected override Fixed2 GetJointForce(float deltaTime)
+        protected override Vector2 GetJointForce(float deltaTime)
         {
             sliderPos = GetSliderPosition();
             float springF = 0;
@@ -63,10 +63,10 @@ namespace VerletPhysics.Internal
 
         public override void CalculateRelaxationOffsets()
         {
-            Fixed2 localAnchor = worldConnectedAnchor;
+            Vector2 localAnchor = worldConnectedAnchor;
             // Requires thisBody. The connected anchor is expressed in thisBody's frame, relative
             // to anchor.
-            Fixed2 localPoint = thisBody.InverseTransformPoint(localAnchor) - anchor;
+            Vector2 localPoint = thisBody.InverseTransformPoint(localAnchor) - anchor;
             switch (minMaxMode)
             {
                 case MinMaxMode.Constrain:
@@ -84,11 +84,11 @@ namespace VerletPhysics.Internal
                     localPoint.x = 0;
                     break;
             }
-            Fixed2 transformedPoint = thisBody.TransformPoint(localPoint);
+            Vector2 transformedPoint = thisBody.TransformPoint(localPoint);
 
             // Moves the connected anchor toward the allowed point, with thisBody taking the
             // opposite share.
-            Fixed2 offset = -(transformedPoint - localAnchor);
+            Vector2 offset = -(transformedPoint - localAnchor);
             AddOffsetsEqually(offset);
         }
 
@@ -98,18 +98,18 @@ namespace VerletPhysics.Internal
             return Mathf.Clamp(springTargetPos, min, max);
         }
 
-        internal Fixed3 GetTargetPoint()
+        internal Vector3 GetTargetPoint()
         {
             return GetSliderDir() * GetTargetPos();
         }
 
-        Fixed3 GetSliderDir()
+        Vector3 GetSliderDir()
         {
             if (thisBody != null)
             {
-                return thisBody.TransformDirection(Fixed2.up);
+                return thisBody.TransformDirection(Vector2.up);
             }
-            return Fixed3.up;
+            return Vector3.up;
         }
 
         public float GetSliderNormalizedPosition()
@@ -125,7 +125,7 @@ namespace VerletPhysics.Internal
         public float GetSpeedAlongSliderDir()
         {
             // Requires connectedBody.
-            return Fixed3.Dot(connectedBody.velocity, GetSliderDir());
+            return Vector3.Dot(connectedBody.velocity, GetSliderDir());
         }
     }
 }

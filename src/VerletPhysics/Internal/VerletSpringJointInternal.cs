@@ -1,5 +1,5 @@
-using Fixed2 = UnityEngine.Vector2;
-using Fixed3 = UnityEngine.Vector3;
+using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
 using Mathf = UnityEngine.Mathf;
 
 
@@ -13,11 +13,11 @@ namespace VerletPhysics.Internal
 
         float lastSpringExt = float.NaN;
 
-        protected override Fixed2 GetJointForce(float deltaTime)
+        protected override Vector2 GetJointForce(float deltaTime)
         {
-            Fixed3 thisPoint = worldConnectedAnchor;
-            Fixed3 connectedPoint = worldAnchor;
-            Fixed3 dir = thisPoint - connectedPoint;
+            Vector3 thisPoint = worldConnectedAnchor;
+            Vector3 connectedPoint = worldAnchor;
+            Vector3 dir = thisPoint - connectedPoint;
             float distance = dir.magnitude;
             // Positive when the joint is shorter than targetDistance, negative when stretched.
             float springExt = (targetDistance - distance) * springForce;
