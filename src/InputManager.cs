@@ -26,22 +26,22 @@ public class InputManager : MonoBehaviour {
 
     public static bool IsPressed {
         get {
-            if (!firstInput) { return false; }
-            return firstInput.IsPressed();
+            if (!latestInput) { return false; }
+            return latestInput.IsPressed();
         }
     }
 
     public static Vector3 worldPos {
         get {
-            if (!firstInput) { return Vector3.zero; }
-            return firstInput.position;
+            if (!latestInput) { return Vector3.zero; }
+            return latestInput.position;
         }
     }
 
     /// <summary>
-    /// The most recently added handle, despite the name.
+    /// The most recently added handle.
     /// </summary>
-    public static InputHandle firstInput {
+    public static InputHandle latestInput {
         get {
             if (!instance || instance.inputHandleIds.Count == 0) { return null; }
             return instance.inputHandles[instance.inputHandleIds[instance.inputHandleIds.Count - 1]];

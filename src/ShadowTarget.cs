@@ -5,8 +5,8 @@ public class ShadowTarget : MonoBehaviour
     private void OnDrawGizmos()
     {
         // Draws a line 10 units long along the target's right axis, centred on it.
-        Gizmos.DrawLine(transform.position - transform.right * l, transform.position + transform.right * l);
+        Gizmos.DrawLine(transform.position - transform.right * halfLength, transform.position + transform.right * halfLength);
     }
 
-    float l = 5;
+    float halfLength = 5;
 }

@@ -36,12 +36,12 @@ public class VerletGrabbable : MonoBehaviour, ICustomPointerGrabEvent {
         // The grab point is stored in the body's local space so the body keeps hold at the spot
         // that was touched.
         offset = body.transform.InverseTransformPoint(handle.position);
-        var spring = grabObj.AddComponent<VerletDistanceJoint>();
-        spring.thisBody = grabObj.GetComponent<VerletBody>();
-        spring.connectedBody = body;
-        spring.maxDistance = 0;
-        spring.minDistance = 0;
-        spring.connectedAnchor = offset;
+        var joint = grabObj.AddComponent<VerletDistanceJoint>();
+        joint.thisBody = grabObj.GetComponent<VerletBody>();
+        joint.connectedBody = body;
+        joint.maxDistance = 0;
+        joint.minDistance = 0;
+        joint.connectedAnchor = offset;
 
         oldRotationFixed = body.isRotationFixed;
         // Rotation is locked during the grab and the old setting is restored on release.

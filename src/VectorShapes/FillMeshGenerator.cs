@@ -130,13 +130,13 @@ namespace VectorShapes
 
                 Vector3 crossLineOffset = -normal * crossLineScale * p2.strokeWidth / 2;
 
-                float sqrThisDistance = Mathf.Sqrt((p3.position - p2.position).sqrMagnitude + p2.strokeWidth * p2.strokeWidth);
-                float sqrPrevDistance = Mathf.Sqrt((p1.position - p2.position).sqrMagnitude + p2.strokeWidth * p2.strokeWidth);
+                float thisDistance = Mathf.Sqrt((p3.position - p2.position).sqrMagnitude + p2.strokeWidth * p2.strokeWidth);
+                float prevDistance = Mathf.Sqrt((p1.position - p2.position).sqrMagnitude + p2.strokeWidth * p2.strokeWidth);
                 // When the inner offset would reach past a neighbour, the inner point is clamped
                 // onto the nearer of p1 or p3.
-                if (crossLineOffset.magnitude > sqrThisDistance || crossLineOffset.magnitude > sqrPrevDistance)
+                if (crossLineOffset.magnitude > thisDistance || crossLineOffset.magnitude > prevDistance)
                 {
-                    if (sqrPrevDistance < sqrThisDistance)
+                    if (prevDistance < thisDistance)
                     {
                         crossLineOffset = (p1.position - p2.position);
                     }

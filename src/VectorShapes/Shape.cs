@@ -278,11 +278,11 @@ namespace VectorShapes
             return pointStrokeWidths[pointId];
         }
 
-        public void SetStrokeWidth(int pointId, float pos)
+        public void SetStrokeWidth(int pointId, float width)
         {
             CheckIfPointInRange(pointId);
 
-            pointStrokeWidths[pointId] = pos;
+            pointStrokeWidths[pointId] = width;
 
             SetChanged();
         }
@@ -294,11 +294,11 @@ namespace VectorShapes
             return pointStrokeColors[pointId];
         }
 
-        public void SetStrokeColor(int pointId, Color pos)
+        public void SetStrokeColor(int pointId, Color color)
         {
             CheckIfPointInRange(pointId);
 
-            pointStrokeColors[pointId] = pos;
+            pointStrokeColors[pointId] = color;
 
             SetChanged();
         }

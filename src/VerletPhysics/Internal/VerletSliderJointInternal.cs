@@ -63,10 +63,10 @@ namespace VerletPhysics.Internal
 
         public override void CalculateRelaxationOffsets()
         {
-            Vector2 localAnchor = worldConnectedAnchor;
+            Vector2 connectedPoint = worldConnectedAnchor;
             // Requires thisBody. The connected anchor is expressed in thisBody's frame, relative
             // to anchor.
-            Vector2 localPoint = thisBody.InverseTransformPoint(localAnchor) - anchor;
+            Vector2 localPoint = thisBody.InverseTransformPoint(connectedPoint) - anchor;
             switch (minMaxMode)
             {
                 case MinMaxMode.Constrain:
@@ -88,7 +88,7 @@ namespace VerletPhysics.Internal
 
             // Moves the connected anchor toward the allowed point, with thisBody taking the
             // opposite share.
-            Vector2 offset = -(transformedPoint - localAnchor);
+            Vector2 offset = -(transformedPoint - connectedPoint);
             AddOffsetsEqually(offset);
         }
 

@@ -11,21 +11,21 @@ namespace VerletPhysics.Internal
         public float springDamper = 1;
         public float targetDistance;
 
-        float lastSpringExt = float.NaN;
+        float lastDistance = float.NaN;
 
         protected override Vector2 GetJointForce(float deltaTime)
         {
-            Vector3 thisPoint = worldConnectedAnchor;
-            Vector3 connectedPoint = worldAnchor;
-            Vector3 dir = thisPoint - connectedPoint;
+            Vector3 connectedPoint = worldConnectedAnchor;
+            Vector3 thisPoint = worldAnchor;
+            Vector3 dir = connectedPoint - thisPoint;
             float distance = dir.magnitude;
             // Positive when the joint is shorter than targetDistance, negative when stretched.
             float springExt = (targetDistance - distance) * springForce;
-            // lastSpringExt holds the previous distance, so damperF is the rate of shortening times
-            // springDamper: negative while the joint lengthens, which adds to the pull. The first
-            // step has no previous distance and no damping.
-            float damperF = float.IsNaN(lastSpringExt) ? 0 : (lastSpringExt - distance) / deltaTime * springDamper;
-            lastSpringExt = distance;
+            // damperF is the rate of shortening times springDamper: negative while the joint
+            // lengthens, which adds to the pull. The first step has no previous distance and no
+            // damping.
+            float damperF = float.IsNaN(lastDistance) ? 0 : (lastDistance - distance) / deltaTime * springDamper;
+            lastDistance = distance;
             // Only a net pull is applied, drawing thisBody toward the connected anchor. Any
             // positive sum, including compression, gives zero.
             return dir.normalized * -Mathf.Min(0, springExt + damperF);
