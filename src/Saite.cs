@@ -79,7 +79,7 @@ public class Saite : MonoBehaviour {
     bool CrossesCord(Vector2 from, Vector2 to) {
         Vector2 prev = cord.cordStart.position;
         for (int i = 1; i <= cord.transform.childCount; i++) {
-            Vector2 next = i < cord.transform.childCount ? (Vector2)cord.transform.GetChild(i).position : (Vector2)handle.transform.position;
+            Vector2 next = i < cord.transform.childCount ? cord.transform.GetChild(i).position : handle.transform.position;
             if (SegmentsCross(prev, next, from, to)) {
                 return true;
             }

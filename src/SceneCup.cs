@@ -73,7 +73,7 @@ public class SceneCup : MonoBehaviour, ISubSceneEnterHandler, ISubSceneExitHandl
         // add torque to the objects and make them ungrabbable
         for (int i = 0; i < objects.Count; i++) {
             Rigidbody2D rb2d = objects[i].GetComponentInChildren<Rigidbody2D>();
-            MoveOutTorque spinScript = rb2d.gameObject.AddComponent<MoveOutTorque>();
+            rb2d.gameObject.AddComponent<MoveOutTorque>();
             // Grabbing is turned off so the spinning balls can't be held.
             rb2d.gameObject.GetComponent<Grabbable>().enabled = false;
         }

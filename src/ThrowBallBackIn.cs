@@ -28,14 +28,14 @@ public class ThrowBallBackIn : MonoBehaviour {
             float halfWidth = cam.orthographicSize * cam.aspect;
             // The radius is added so the ball counts as gone only once its whole circle has left
             // the left edge.
-            if (transform.transform.position.x + circleCollider.radius < pos.x - halfWidth) {
+            if (transform.position.x + circleCollider.radius < pos.x - halfWidth) {
                 // Spawn point sits 0.1 beyond the edge and 0.2 below the camera centre, so the
                 // ball flies in rather than appearing inside the view.
                 Vector2 position = pos + new Vector3(-(halfWidth + .1f), -.2f);
                 Vector2 velocity = new Vector2(.5f, 1);
                 StartCoroutine(Enter(position, velocity));
                 waitForEnter = true;
-            } else if (transform.transform.position.x - circleCollider.radius > pos.x + halfWidth) {
+            } else if (transform.position.x - circleCollider.radius > pos.x + halfWidth) {
                 Vector2 position = pos + new Vector3(halfWidth + .1f, -.2f);
                 Vector2 velocity = new Vector2(-.5f, 1);
                 StartCoroutine(Enter(position, velocity));

@@ -9,9 +9,7 @@ namespace VectorShapes
     {
         public static EndFillCommand Get()
         {
-            EndFillCommand command = new EndFillCommand();
-
-            return command;
+            return new EndFillCommand();
         }
 
         public void Draw(ShapeDrawState drawState, VertexHelper vertexHelper)

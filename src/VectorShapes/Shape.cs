@@ -378,7 +378,7 @@ namespace VectorShapes
                 total += pointPositions[i];
             }
 
-            return total /= (float)pointPositions.Count;
+            return total / pointPositions.Count;
         }
 
         /// <summary>

@@ -182,9 +182,7 @@ namespace VerletPhysics.Internal
 
             if (!isRotationFixed)
             {
-                float temp = rotation;
-                IntegrationUtils.Verlet.Integrate(ref temp, prevRotation, angularAccel, deltaTime, angularDrag);
-                rotation = temp;
+                IntegrationUtils.Verlet.Integrate(ref rotation, prevRotation, angularAccel, deltaTime, angularDrag);
                 SetTransformChanged();
             }
 
