@@ -62,7 +62,7 @@ public class InputManager : MonoBehaviour {
     void Update() {
         // Handles add themselves in Start, so a newly created handle is not yet in the dictionary;
         // the same id could therefore be created twice within one frame.
-        inputPlane = new Plane(transform.forward, new Vector3(0f,0f,0f));
+        inputPlane = new Plane(transform.forward, Vector3.zero);
 
         for (int touchId = 0; touchId < Input.touchCount; touchId++) {
 

@@ -13,7 +13,7 @@ namespace VerletPhysics.Internal
     {
         public float gravityScale = 1;
         public float mass = 1;
-        public Vector2 position = new Vector2(0, 0);
+        public Vector2 position = Vector2.zero;
         public float rotation;
         public Vector3 scale = Vector3.one;
         public bool isPositionFixed;
