@@ -187,13 +187,13 @@ public class SceneRocket : MonoBehaviour, ISubSceneEnterHandler, ISubSceneExitHa
         color.a = 0;
         burn.color = color;
         // Over 5 s the burn fades in while the rocket's table shadow fades out.
-        LeanTween.value(burn.gameObject, 0, 1, 5).setOnUpdate(delegate (float obj)
+        LeanTween.value(burn.gameObject, 0, 1, 5).setOnUpdate(delegate (float alpha)
         {
             Color color2 = burn.color;
-            color2.a = obj;
+            color2.a = alpha;
             burn.color = color2;
             Color shadowColor = rocketShadow.color;
-            shadowColor.a = 1 - obj;
+            shadowColor.a = 1 - alpha;
             rocketShadow.color = shadowColor;
         }).setEase(LeanTweenType.easeInOutCubic);
         SoundInstance rocketStartSoundInstance = rocketStartSound.Play(rocket.gameObject, 1, 1);
@@ -223,18 +223,18 @@ public class SceneRocket : MonoBehaviour, ISubSceneEnterHandler, ISubSceneExitHa
         // The "fine" card fades in once the rocket reaches minFadePos.
         yield return new WaitWhile(() => rocket.transform.position.y < minFadePos);
         float fineWaitTime = 3;
-        LeanTween.value(gameObject, 0, 1, fineWaitTime).setOnUpdate(delegate (float obj)
+        LeanTween.value(gameObject, 0, 1, fineWaitTime).setOnUpdate(delegate (float alpha)
         {
-            fine.alpha = obj;
+            fine.alpha = alpha;
         }).setEase(LeanTweenType.easeInOutCubic);
         yield return new WaitForSeconds(fineWaitTime + 1);
         yield return new WaitUntil(() => InputManager.IsPressed);
         endFade.gameObject.SetActive(true);
         endFade.alpha = 0;
         float endWaitTime = 3;
-        LeanTween.value(endFade.gameObject, 0, 1, endWaitTime).setOnUpdate(delegate (float obj)
+        LeanTween.value(endFade.gameObject, 0, 1, endWaitTime).setOnUpdate(delegate (float alpha)
         {
-            endFade.alpha = obj;
+            endFade.alpha = alpha;
         }).setEase(LeanTweenType.easeInOutCubic);
         if(rocketStartMusicSoundInstance)
         {
